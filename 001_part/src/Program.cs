@@ -1,0 +1,170 @@
+using System;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading.Tasks;
+using IntPtr = System.IntPtr;
+using ObdaTor;
+using static TUGL;
+
+class Program : Form {
+    private Dictionary<Keys, bool> mKey = new Dictionary<Keys, bool>();
+    private ObdaTor.Program mProgM;
+    private Attrib mAtrbM;
+    private ObdaTor.Program mProgN;
+    private Attrib mAtrbN;
+    private ObdaTor.Program mProgL;
+    private Attrib mAtrbL;
+    private PrimitiveEx mPriL;
+    private Model mModel;
+    private float mAngleH = 0f, mAngleV = 0f, mLiDirH = 0f, mLiDirV = 0f;
+    private float mZoom = 5f;
+    private bool mInit;
+    private bool mNormal = false;
+
+    private Program() {
+        SetStyle(ControlStyles.Opaque, true);
+        ClientSize = new Size(480, 480);
+
+        GL.Init(Handle);
+
+        mProgM = ObdaTor.Program.Create(ObdaTor.Program.Format.PNC);
+        mAtrbM = mProgM.createAttrib();
+
+        mProgN = ObdaTor.Program.Create(ObdaTor.Program.Format.PNT);
+        mAtrbN = mProgN.createAttrib();
+
+        mProgL = ObdaTor.Program.Create(ObdaTor.Program.Format.PC);
+        mAtrbL = mProgL.createAttrib();
+
+        Model.ToBinFromIni(UT.ExecutableDirectory() + "/assets/house1.ini");
+        mModel = Model.CreateFromIni(UT.ExecutableDirectory() + "/assets/house1.ini");
+
+        mPriL = new PrimitiveEx();
+        mPriL.mMode = GL.LINES;
+        mPriL.createBufferPosition(new float[] {
+            -8, 0, 0, 8, 0, 0, 0, -8, 0, 0, 8, 0, 0, 0, -8, 0, 0, 8,
+        });
+        mPriL.createBufferIndices(new ushort[] { 0, 1, 2, 3, 4, 5 });
+        mPriL.createBufferColor();
+        mPriL.bufferSubColor(0, new uint[] {
+            0xff0000ff, 0xff0000ff, 0xff00ff00, 0xff00ff00, 0xffff0000, 0xffff0000,
+        });
+
+        mKey[Keys.Left] = false;
+        mKey[Keys.Up] = false;
+        mKey[Keys.Right] = false;
+        mKey[Keys.Down] = false;
+        mKey[Keys.L] = false;
+        mKey[Keys.N] = false;
+        mKey[Keys.Z] = false;
+    }
+
+    protected override void OnKeyDown(KeyEventArgs e) {
+        mKey[e.KeyCode] = true;
+        // N is checked after the key is marked down, so every KeyDown repeat while N is held
+        // toggles the shading mode again.
+        if (mKey[Keys.N]) {
+            mNormal = !mNormal;
+        }
+    }
+
+    protected override void OnKeyUp(KeyEventArgs e) {
+        mKey[e.KeyCode] = false;
+    }
+
+    protected override void OnPaint(PaintEventArgs e) {
+        // GL state setup runs on the first paint rather than in the constructor, once the window
+        // has been shown.
+        if (!mInit) {
+            mInit = true;
+            init();
+        }
+        // L takes precedence over Z, so holding both with an arrow moves the light and leaves the
+        // zoom unchanged.
+        if (mKey[Keys.L]) {
+            if (mKey[Keys.Left]) mLiDirH += 0.0625f;
+            if (mKey[Keys.Right]) mLiDirH -= 0.0625f;
+            if (mKey[Keys.Up]) mLiDirV += 0.0625f;
+            if (mKey[Keys.Down]) mLiDirV -= 0.0625f;
+        }
+        else if (mKey[Keys.Z]) {
+            if (mKey[Keys.Left]) mZoom -= 1;
+            if (mKey[Keys.Right]) mZoom += 1;
+            if (mKey[Keys.Up]) mZoom += 0.0625f;
+            if (mKey[Keys.Down]) mZoom -= 0.0625f;
+            // The lower bound keeps the ortho box from collapsing to zero or going negative, which
+            // would invert the projection.
+            if (mZoom < 0.1f) { mZoom = 0.1f; }
+        }
+        else {
+            if (mKey[Keys.Left]) mAngleH += 0.0625f;
+            if (mKey[Keys.Right]) mAngleH -= 0.0625f;
+            if (mKey[Keys.Up]) mAngleV += 0.0625f;
+            if (mKey[Keys.Down]) mAngleV -= 0.0625f;
+        }
+        GL.ClearColor(0, 0, 0, 1);
+        GL.Clear(GL.COLOR_BUFFER_BIT | GL.DEPTH_BUFFER_BIT);
+        ObdaTor.Program i = mProgM;
+        Attrib j = mAtrbM;
+        
+        if (mNormal) {
+            i = mProgN;
+            j = mAtrbN;
+        }
+        i.use();
+        // Aspect ratio widens the horizontal extent; a 480x480 client gives k = 1, so zoom 5 spans
+        // -5..5 on both axes.
+        float k = (float)ClientSize.Width / ClientSize.Height;
+        // The depth range is twice the zoom each way so rotated geometry within the view radius
+        // stays inside the clip volume.
+        float[] lm = Multiply(
+            Ortho(-mZoom * k, mZoom * k, -mZoom, mZoom, -mZoom * 2, mZoom * 2),
+            LookAt(0, -1, 0, 0, 0, 0, 0, 0, 1)
+        );
+        RotateX(mAngleV, lm);
+        RotateZ(mAngleH, lm);
+        GL.UniformMatrix4fv(i.mUniLoc["mvpMatrix"], 1, (byte)0, lm);
+        // Only the lit program takes a light direction, so the uniform is set only when that
+        // program is in use.
+        if (mNormal) {
+            float[] ld = {
+                (float)Math.Cos(mLiDirH),
+                (float)Math.Sin(mLiDirH) * (float)Math.Cos(mLiDirV),
+                (float)Math.Sin(mLiDirV),
+            };
+            GL.Uniform3fv(i.mUniLoc["lightDir"], 1, ld);
+        }
+        GL.Uniform4fv(i.mUniLoc["gColor"], 1, new float[] { 1f, 1f, 1f, 1f });
+
+        // The axis lines reuse the same matrix, so they turn and zoom together with the model.
+        mModel.draw(j);
+
+        mProgL.use();
+        GL.UniformMatrix4fv(mProgL.mUniLoc["mvpMatrix"], 1, (byte)0, lm);
+        GL.Uniform4fv(mProgL.mUniLoc["gColor"], 1, new float[] { 1f, 1f, 1f, 1f, });
+        mPriL.draw(mAtrbL);
+
+        GL.SwapBuffers();
+        Task.Delay(1).Wait();
+
+        // Invalidating at the end of each paint keeps frames coming, so held keys act on every
+        // frame.
+        Invalidate();
+    }
+
+    protected override void OnSizeChanged(EventArgs e) {
+        // Without resetting the viewport after a resize, drawing would keep the old client size.
+        GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
+    }
+
+    private void init() {
+        
+        GL.Enable(GL.DEPTH_TEST);
+        GL.Enable(GL.CULL_FACE);
+    }
+
+    static void Main(string[] args) {
+        Application.Run(new Program());
+    }
+}
