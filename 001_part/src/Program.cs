@@ -28,13 +28,13 @@ class Program : Form {
 
         GL.Init(Handle);
 
-        mProgM = ObdaTor.Program.Create(ObdaTor.Program.Format.PNC);
+        mProgM = ObdaTor.Program.Create(ObdaTor.Program.Format.C4UB_N3F_V3F);
         mAtrbM = mProgM.createAttrib();
 
-        mProgN = ObdaTor.Program.Create(ObdaTor.Program.Format.PNT);
+        mProgN = ObdaTor.Program.Create(ObdaTor.Program.Format.T2F_C4UB_N3F_V3F);
         mAtrbN = mProgN.createAttrib();
 
-        mProgL = ObdaTor.Program.Create(ObdaTor.Program.Format.PC);
+        mProgL = ObdaTor.Program.Create(ObdaTor.Program.Format.C4UB_V3F);
         mAtrbL = mProgL.createAttrib();
 
         Model.ToBinFromIni(UT.ExecutableDirectory() + "/assets/house1.ini");
@@ -61,12 +61,11 @@ class Program : Form {
     }
 
     protected override void OnKeyDown(KeyEventArgs e) {
-        mKey[e.KeyCode] = true;
-        // N is checked after the key is marked down, so every KeyDown repeat while N is held
-        // toggles the shading mode again.
-        if (mKey[Keys.N]) {
+        // N is checked before it is marked down, so a held N toggles the shading only once.
+        if (e.KeyCode == Keys.N && !mKey[Keys.N]) {
             mNormal = !mNormal;
         }
+        mKey[e.KeyCode] = true;
     }
 
     protected override void OnKeyUp(KeyEventArgs e) {

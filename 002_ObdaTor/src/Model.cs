@@ -17,8 +17,8 @@ namespace ObdaTor {
 			Model model = null;
 
 			model = new Model();
-			// A trailing backslash is added so ini file names can be appended directly.
-			model.mDir = Path.GetDirectoryName (filename) + "\\";
+			// A trailing separator is added so ini file names can be appended directly.
+			model.mDir = Path.GetDirectoryName (filename) + Path.DirectorySeparatorChar;
 			model.createFromIni (new IniFile(File.ReadAllText (filename)));
 
 			return model;
@@ -30,7 +30,7 @@ namespace ObdaTor {
 			IniFile ini;
 			List<byte> bin;
 
-			dir = Path.GetDirectoryName(filename) + "\\";
+			dir = Path.GetDirectoryName(filename) + Path.DirectorySeparatorChar;
 			ini = new IniFile(File.ReadAllText(filename));
 			bin = new List<byte>();
 
@@ -133,7 +133,7 @@ namespace ObdaTor {
 			ushort[] normal = null;
 			int len;
 
-			normal = UT.ToUShortArray (File.ReadAllText ("assets/normal.tsv").Split (new char[]{ '\t', '\n' }));
+			normal = UT.ToUShortArray (File.ReadAllText (mDir + mIni.getString ("NORMAL", "FILE_0")).Split (new char[]{ '\t', '\n' }));
 
 			var pos = File.ReadAllLines (mDir + mIni.getString ("POSITION", "FILE_0"));
 

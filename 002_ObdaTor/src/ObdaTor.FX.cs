@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using TUGL;
 
 namespace ObdaTor
 {
@@ -143,7 +142,7 @@ namespace ObdaTor
             public void glClearColor()
             {
                 // Converts each channel from 0..255 to 0..1. For example, 0x80 gives about 0.502.
-                TUGL.GL.ClearColor((float)((mABGR & 0xFF)) / 255f, (float)((mABGR >> 8) & 0xFF) / 255f, (float)((mABGR >> 16) & 0xFF) / 255f, (float)(mABGR >> 24) / 255f);
+                GL.ClearColor((float)((mABGR & 0xFF)) / 255f, (float)((mABGR >> 8) & 0xFF) / 255f, (float)((mABGR >> 16) & 0xFF) / 255f, (float)(mABGR >> 24) / 255f);
             }
 
             public byte[] toByteArray()
@@ -547,7 +546,7 @@ namespace ObdaTor
                 {
                     // Top and bottom are swapped, so y grows downward and the coordinates match
                     // the controls' pixel Left and Top.
-                    float[] m = TUGL.TUGL.Ortho(0, ClientSize.Width, ClientSize.Height, 0, -1, 1);
+                    float[] m = TUGL.Ortho(0, ClientSize.Width, ClientSize.Height, 0, -1, 1);
                     GL.UniformMatrix4fv(mProg.mUniLoc["mvpMatrix"], 1, 0, m);
                 }
                 // A white gColor leaves the texture colours unchanged in the T2F_V3F shader.

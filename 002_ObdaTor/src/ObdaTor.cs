@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Numerics;
 using System.Windows.Forms;
-using TUGL;
 
 namespace ObdaTor
 {
@@ -212,7 +211,7 @@ namespace ObdaTor
         public Program(string vert, string frag)
         {
             // The program must be linked before addLocation queries it.
-            mID = TUGL.TUGL.CreateLinkProgram(vert, frag);
+            mID = TUGL.CreateLinkProgram(vert, frag);
             use();
 
             addLocation(vert);
@@ -580,9 +579,9 @@ namespace ObdaTor
 
             // tMatrix is bias × lightProj × lightView, so tMatrix × world position gives the
             // projective coordinate that texture2DProj reads the shadow map with.
-            float[] tMatrix = TUGL.TUGL.Multiply(TUGL.TUGL.Multiply(Shadow.SetTMatrix(), mLightProj), mLightView);
-            float[] dvpMatrix = TUGL.TUGL.Multiply(mLightProj, mLightView);
-            float[] vpMatrix = TUGL.TUGL.Multiply(mProjection, mView);
+            float[] tMatrix = TUGL.Multiply(TUGL.Multiply(Shadow.SetTMatrix(), mLightProj), mLightView);
+            float[] dvpMatrix = TUGL.Multiply(mLightProj, mLightView);
+            float[] vpMatrix = TUGL.Multiply(mProjection, mView);
 
             mProgD.use();
             GL.UniformMatrix4fv(mProgD.mUniLoc["dvpMatrix"], 1, 0, dvpMatrix);

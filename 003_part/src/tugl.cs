@@ -162,7 +162,7 @@ public unsafe partial class GL{
 	}
 
 	public static int GetAttribLocation(uint program,string name){
-		int res=GetAttribLocation(program,Encoding.ASCII.GetBytes(name));
+		int res=GetAttribLocation(program,Encoding.ASCII.GetBytes(name+"\0"));
 		return res;
 	}
 
