@@ -32,6 +32,11 @@ public class FXTests {
             blue.BringToFront();
             Gl.Paint(f);
             Assert.Equal(new byte[] { 0, 0, 255, 255 }, Gl.Pixel(f, 35, 45));
+
+            // A control's own texture shows over its background image.
+            blue.mTex = Texture.CreateFromImage(Filled(Color.Lime));
+            Gl.Paint(f);
+            Assert.Equal(new byte[] { 0, 255, 0, 255 }, Gl.Pixel(f, 35, 45));
         }
     }
 

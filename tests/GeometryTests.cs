@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using ObdaTor;
 using Xunit;
 
@@ -27,6 +29,23 @@ public class GeometryTests {
             Assert.True(t.maxSize(8, 32));
             Assert.False(t.maxSize(8, 8));
             Assert.Equal(new[] { 16, 32 }, new int[] { t.mWidth, t.mHeight });
+        }
+    }
+
+    [Fact]
+    public void TextureTakes24BitBitmapsWholeAndInPart() {
+        using (Gl.Window(16, 16)) {
+            var bm = new Bitmap(3, 2, PixelFormat.Format24bppRgb);
+            using (var g = Graphics.FromImage(bm)) g.Clear(Color.Blue);
+            bm.SetPixel(2, 1, Color.Red);
+            var t = Texture.CreateFromImage(bm);
+            var dot = new Bitmap(1, 1, PixelFormat.Format24bppRgb);
+            dot.SetPixel(0, 0, Color.Lime);
+            t.texSubImage2D(1, 0, dot);
+            Assert.Equal(new byte[] {
+                0, 0, 255, 255, 0, 255, 0, 255, 0, 0, 255, 255,
+                0, 0, 255, 255, 0, 0, 255, 255, 255, 0, 0, 255,
+            }, Gl.TexImage(3, 2));
         }
     }
 

@@ -12,6 +12,9 @@ static class Gl {
     static extern void glReadPixels(int x, int y, int width, int height, uint format, uint type, byte[] data);
 
     [DllImport("libGL.so.1")]
+    static extern void glGetTexImage(uint target, int level, uint format, uint type, byte[] pixels);
+
+    [DllImport("libGL.so.1")]
     static extern void glGetBufferParameteriv(uint target, uint pname, out int data);
 
     public static Form Window(int width, int height) {
@@ -34,6 +37,13 @@ static class Gl {
     public static byte[] Pixel(Control c, int x, int y) {
         var p = new byte[4];
         glReadPixels(x, c.ClientSize.Height - 1 - y, 1, 1, GL.RGBA, GL.UNSIGNED_BYTE, p);
+        return p;
+    }
+
+    // R, G, B, A of each texel of the bound texture, rows from its t=0.
+    public static byte[] TexImage(int width, int height) {
+        var p = new byte[width * height * 4];
+        glGetTexImage(GL.TEXTURE_2D, 0, GL.RGBA, GL.UNSIGNED_BYTE, p);
         return p;
     }
 

@@ -27,6 +27,13 @@ public class ModelTests {
             model.draw(atr);
             Assert.False(model.mRenew[1]);
             Assert.Equal(new byte[] { 0, 255, 0, 255 }, Gl.Pixel(f, 32, 32));
+
+            // An editor's save caught half-way: the old buffer stays and the next frame tries again.
+            File.WriteAllText(Path.Combine(dir, "color.tsv"), "0xff0000ff\t0x");
+            for (int i = 0; i < 100 && !model.mRenew[1]; ++i) Thread.Sleep(50);
+            model.draw(atr);
+            Assert.True(model.mRenew[1]);
+            Assert.Equal(new byte[] { 0, 255, 0, 255 }, Gl.Pixel(f, 32, 32));
         }
         Directory.Delete(dir, true);
     }

@@ -21,6 +21,9 @@ public class PFTests {
         bm.SetPixel(2, 0, Color.FromArgb(0, 0, 255));
         // The row is padded with zeros up to the width asked for.
         Assert.Equal(new byte[] { 255, 182, 18, 0 }, PF.GetGrayScale(bm, 4));
+        // A 24-bit bitmap, as a loaded JPEG gives, reads the same.
+        var rgb = bm.Clone(new Rectangle(0, 0, 3, 1), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+        Assert.Equal(new byte[] { 255, 182, 18 }, PF.GetGrayScale(rgb));
         Assert.Equal(new uint[] { 0x80FFFFFF, 0x00FFFFFF }, PF.GetABGR8888FromGrayScale(new byte[] { 0x80, 0 }));
     }
 }

@@ -128,7 +128,7 @@ class Program : Form {
         // program is in use.
         if (mNormal) {
             float[] ld = {
-                (float)Math.Cos(mLiDirH),
+                (float)Math.Cos(mLiDirH) * (float)Math.Cos(mLiDirV),
                 (float)Math.Sin(mLiDirH) * (float)Math.Cos(mLiDirV),
                 (float)Math.Sin(mLiDirV),
             };
@@ -155,6 +155,7 @@ class Program : Form {
     protected override void OnSizeChanged(EventArgs e) {
         // Without resetting the viewport after a resize, drawing would keep the old client size.
         GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
+        base.OnSizeChanged(e);
     }
 
     private void init() {

@@ -68,6 +68,8 @@ namespace ObdaTor {
 			if (type == 2) { createBufferNormal(); }
 			if (type == 3) { createBufferPosition(); }
 			if (type == 4) { createBufferIndices(); }
+			// The normals are computed from the positions and indices.
+			if (type == 3 || type == 4) { createBufferNormal(); }
 		}
 
 		public void createFromIni(IniFile ini) {
@@ -190,13 +192,18 @@ namespace ObdaTor {
 
 			int i;
 
-			// Pending rebuilds run here, in slot order, before drawing.
+			// Pending rebuilds run here, in slot order, before drawing. A file that an editor is
+			// still writing may be locked or cut short; the next frame reads it again.
 			for (i = 0; i < 5; ++i) {
 
 				if (mRenew [i]) {
 
 					mRenew [i] = false;
-					createBuffer (i);
+					try {
+						createBuffer (i);
+					} catch (Exception) {
+						mRenew [i] = true;
+					}
 				}
 			}
 

@@ -279,7 +279,10 @@ namespace ObdaTor
                     // later by rectZ.
                     mPBack.createRectZ((float)Left, (float)Top, 0, (float)Width, (float)Height, 0x09);
                     mTBack = new Texture((ushort)value.Width, (ushort)value.Height, GL.BGRA_EXT, GL.UNSIGNED_BYTE);
-                    mTBack.texSubImage2D(0, 0, new System.Drawing.Bitmap(value));
+                    using (var bm = new System.Drawing.Bitmap(value))
+                    {
+                        mTBack.texSubImage2D(0, 0, bm);
+                    }
                 }
             }
 
@@ -447,18 +450,19 @@ namespace ObdaTor
                     rectZ();
                 }
 
+                // The background goes first, so the control's own texture shows over it.
+                if (mPBack != null)
+                {
+                    mTBack.bind();
+                    mPBack.draw(atr);
+                }
+
                 if (mTex != null)
                 {
                     mTex.bind();
                 }
 
                 mPri.draw(atr);
-
-                if (mPBack != null)
-                {
-                    mTBack.bind();
-                    mPBack.draw(atr);
-                }
             }
 
             protected virtual void renewTexture()
@@ -575,6 +579,7 @@ namespace ObdaTor
             {
                 // Keeps GL output matching the client area after a resize.
                 GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
+                base.OnSizeChanged(e);
             }
         }
     }

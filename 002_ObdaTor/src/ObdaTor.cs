@@ -305,7 +305,7 @@ namespace ObdaTor
             + "varying vec4      vDepth;\n"
             + "varying vec3      vPosition;\n"
             + "varying vec4      vTexCoord;\n"
-            + "varying mat4      invMatrix;\n"
+            + "uniform mat4      invMatrix;\n"
             + "\n"
             + "void main( void )\n"
             + "{\n"
@@ -352,7 +352,6 @@ namespace ObdaTor
             + "varying   vec4 vDepth;\n"
             + "varying   vec3 vPosition;\n"
             + "varying   vec4 vTexCoord;\n"
-            + "varying   mat4 invMatrix;\n"
             + "\n"
             + "void main( void )\n"
             + "{\n"
@@ -362,7 +361,6 @@ namespace ObdaTor
             + "\tvPosition   = ( mMatrix * vec4( position, 1.0 ) ).xyz;\n"
             + "\tvTexCoord   = tMatrix * vec4( vPosition, 1.0 );\n"
             + "\tgl_Position = tmpMatrix * mMatrix * vec4( position, 1.0 );\n"
-            + "\tinvMatrix   = inverse( mMatrix );\n"
             + "}\n"
         };
 
@@ -450,7 +448,7 @@ namespace ObdaTor
             GL.ClearColor(cr, cg, cb, ca);
             GL.ClearDepth(1.0);
             GL.Clear(GL.COLOR_BUFFER_BIT | GL.DEPTH_BUFFER_BIT);
-            Primitive.DrawLocation(pri, atrm, prgm.mUniLoc[uni], mvp);
+            Primitive.DrawLocation(pri, atrm, prgm.mUniLoc[uni], mvp, prgm.mUniLoc["invMatrix"]);
         }
 
         /// <summary>

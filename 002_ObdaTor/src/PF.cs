@@ -59,20 +59,21 @@ namespace ObdaTor {
 			}
 
 			bm = new Bitmap (width, height);
+			graphics = Graphics.FromImage (bm);
 
 			if (backcolor != null) {
 
 				// The background is cleared before text is drawn; with a null backcolor the bitmap
 				// keeps its initial transparent pixels.
-				Graphics.FromImage (bm).Clear ((Color)backcolor);
+				graphics.Clear ((Color)backcolor);
 			}
 
-			graphics = Graphics.FromImage (bm);
 			graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
 			var point = new Point(0, 0);
 
 			TextRenderer.DrawText (graphics, s, font, point, (Color)color, TEXT_FORMAT);
+			graphics.Dispose ();
 
 			return bm;
 		}
@@ -113,8 +114,7 @@ namespace ObdaTor {
 
 				for (var j = 0; j < bm.Width; ++j) {
 
-					// This assumes 4 bytes per pixel with no row padding beyond Width*4; another
-					// pixel format or stride shifts the offsets.
+					// GetData gives 4 bytes a pixel, so rows have no padding beyond Width*4.
 					var p = (i * bm.Width + j) << 2;
 
 					// Weights 37, 366 and 109 sum to 512, so the shift by 9 averages them and the
@@ -134,7 +134,7 @@ namespace ObdaTor {
 		public static BitmapData LockBits (Bitmap bm) {
 
 			var rect = new Rectangle (0, 0, bm.Width, bm.Height);
-			var data = bm.LockBits (rect, ImageLockMode.ReadOnly, bm.PixelFormat);
+			var data = bm.LockBits (rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 
 			return data;
 		}

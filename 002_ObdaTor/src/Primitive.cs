@@ -77,13 +77,14 @@ namespace ObdaTor {
 
 		/// <summary>
 		/// pri and mvp are matched by position, so mvp needs at least as many matrices as pri has
-		/// entries.
+		/// entries. invLoc gets each matrix's inverse, which shaders without #version cannot compute.
 		/// </summary>
-		public static void DrawLocation (Primitive[] pri, Attrib atr, int loc, float[][] mvp) {
+		public static void DrawLocation (Primitive[] pri, Attrib atr, int loc, float[][] mvp, int invLoc = -1) {
 
 			for (var i = 0; i < pri.Length; ++i) {
 
 				GL.UniformMatrix4fv(loc, 1, 0, mvp[i]);
+				GL.UniformMatrix4fv(invLoc, 1, 0, TUGL.Inverse(mvp[i]));
 				pri[i].draw(atr);
 			}
 		}

@@ -433,9 +433,8 @@ public class TUGL{
 		System.Drawing.Imaging.BitmapData res=default(System.Drawing.Imaging.BitmapData);
 		System.Drawing.Rectangle rec=default(System.Drawing.Rectangle);
 		rec=new System.Drawing.Rectangle(0,0,bm.Width,bm.Height);
-		// The bitmap is locked in its own pixel format, so no conversion happens. Callers that
-		// pass the result to the BGRA uploads need a 32-bit format.
-		res=bm.LockBits(rec,System.Drawing.Imaging.ImageLockMode.ReadOnly,bm.PixelFormat);
+		// Locked as 32-bit ARGB, converted if need be, since the BGRA uploads read 4 bytes a pixel.
+		res=bm.LockBits(rec,System.Drawing.Imaging.ImageLockMode.ReadOnly,System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 		return res;
 	}
 
