@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using KernelAddress = System.IntPtr;
 
 public unsafe partial class GL{
 	delegate void PROC_U(uint a);
@@ -10,16 +9,16 @@ public unsafe partial class GL{
 	delegate uint PROC__U();
 	delegate void PROC_UU(uint a,uint b);
 	delegate void PROC_GEN(int n,out uint name);
-	delegate void PROC_SOURCE(uint shader,int count,ref KernelAddress str,ref int length);
+	delegate void PROC_SOURCE(uint shader,int count,ref IntPtr str,ref int length);
 	delegate void PROC_GETIV(uint shader,uint pname,out int param);
 	delegate void PROC_LOG(uint shader,int max,out int length,StringBuilder log);
 	delegate int PROC_LOCATION(uint program,byte[] name);
 	delegate void PROC_II(int a,int b);
 	delegate void PROC_FV(int location,int count,float[] value);
 	delegate void PROC_MATRIX(int location,int count,byte transpose,float[] value);
-	delegate void PROC_DATA(uint target,KernelAddress size,KernelAddress data,uint usage);
-	delegate void PROC_SUBDATA(uint target,KernelAddress offset,KernelAddress size,KernelAddress data);
-	delegate void PROC_POINTER(uint index,int size,uint type,byte normalized,int stride,KernelAddress offset);
+	delegate void PROC_DATA(uint target,IntPtr size,IntPtr data,uint usage);
+	delegate void PROC_SUBDATA(uint target,IntPtr offset,IntPtr size,IntPtr data);
+	delegate void PROC_POINTER(uint index,int size,uint type,byte normalized,int stride,IntPtr offset);
 	delegate void PROC_STORAGE(uint target,uint format,int width,int height);
 	delegate void PROC_UUUU(uint a,uint b,uint c,uint d);
 	delegate void PROC_TEXTURE2D(uint target,uint attachment,uint textarget,uint texture,int level);
@@ -50,8 +49,8 @@ public unsafe partial class GL{
 	/// Creates a double-buffered RGBA context with a depth buffer for the window and makes it
 	/// current. Returns the DC and the context.
 	/// </summary>
-	public static KernelAddress[] Init(KernelAddress ipHWnd){
-		KernelAddress[] res=default(KernelAddress[]);
+	public static IntPtr[] Init(IntPtr ipHWnd){
+		IntPtr[] res=default(IntPtr[]);
 		PIXELFORMATDESCRIPTOR pfd=default(PIXELFORMATDESCRIPTOR);
 		HDC__* hdc=Module1.GetDC(ipHWnd.ToInt32());
 		pfd.nSize=(ushort)sizeof(PIXELFORMATDESCRIPTOR);
@@ -67,7 +66,7 @@ public unsafe partial class GL{
 		foreach(FieldInfo f in typeof(GL).GetFields(BindingFlags.NonPublic|BindingFlags.Static))
 		if(f.FieldType.IsSubclassOf(typeof(Delegate)))
 		f.SetValue(null,Marshal.GetDelegateForFunctionPointer(Module1.wglGetProcAddress(f.Name),f.FieldType));
-		res=new KernelAddress[]{new KernelAddress(sHDC),new KernelAddress(sHGLRC)};
+		res=new IntPtr[]{new IntPtr(sHDC),new IntPtr(sHGLRC)};
 		return res;
 	}
 
@@ -97,7 +96,7 @@ public unsafe partial class GL{
 	public static void ShaderSource(uint shader,byte[] source){
 		int len=source.Length;
 		fixed(byte* p=source){
-		KernelAddress str=(KernelAddress)p;
+		IntPtr str=(IntPtr)p;
 		glShaderSource(shader,1,ref str,ref len);
 		}
 	}
@@ -177,8 +176,8 @@ public unsafe partial class GL{
 		glBindBuffer(target,buffer);
 	}
 
-	public static void BufferData(uint target,int size,KernelAddress data,uint usage){
-		glBufferData(target,(KernelAddress)size,data,usage);
+	public static void BufferData(uint target,int size,IntPtr data,uint usage){
+		glBufferData(target,(IntPtr)size,data,usage);
 	}
 
 	public static void BufferData<T>(uint target,T[] data,uint usage){
@@ -190,7 +189,7 @@ public unsafe partial class GL{
 
 	public static void BufferSubData<T>(uint target,long offset,T[] data){
 		GCHandle h=GCHandle.Alloc(data,GCHandleType.Pinned);
-		glBufferSubData(target,(KernelAddress)offset,(KernelAddress)Buffer.ByteLength(data),h.AddrOfPinnedObject());
+		glBufferSubData(target,(IntPtr)offset,(IntPtr)Buffer.ByteLength(data),h.AddrOfPinnedObject());
 		h.Free();
 	}
 
@@ -202,7 +201,7 @@ public unsafe partial class GL{
 	/// offset is a byte offset into the bound ARRAY_BUFFER.
 	/// </summary>
 	public static void VertexAttribPointer(int index,int size,uint type,byte normalized,int stride,int offset){
-		glVertexAttribPointer((uint)index,size,type,normalized,stride,(KernelAddress)offset);
+		glVertexAttribPointer((uint)index,size,type,normalized,stride,(IntPtr)offset);
 	}
 
 	public static uint CreateTexture(){

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using KernelAddress = System.IntPtr;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Text;
@@ -115,7 +114,7 @@ public unsafe partial class GL{
 	public static void ColorPointer<T>(int size,uint type,int stride,T[] pointer){
 		Module1.glColorPointer(size,type,stride,Ptr(pointer));
 	}
-	public static void ColorPointer(int size,uint type,int stride,KernelAddress pointer){
+	public static void ColorPointer(int size,uint type,int stride,IntPtr pointer){
 		Module1.glColorPointer(size,type,stride,pointer.ToPointer());
 	}
 
@@ -141,7 +140,7 @@ public unsafe partial class GL{
 	public static void DrawElements(uint mode,int count,uint type,int offset){
 		Module1.glDrawElements(mode,count,type,(void*)offset);
 	}
-	public static void DrawElements(uint mode,int count,uint type,KernelAddress indices){
+	public static void DrawElements(uint mode,int count,uint type,IntPtr indices){
 		Module1.glDrawElements(mode,count,type,indices.ToPointer());
 	}
 
@@ -242,14 +241,14 @@ public unsafe partial class GL{
 	/// Stores the window's DC in sHDC, so later SwapBuffers and MakeCurrent() calls use this DC.
 	/// Returns zero when wglMakeCurrent fails.
 	/// </summary>
-	public static KernelAddress MakeCurrent(KernelAddress ipHWnd){
-		KernelAddress res=default(KernelAddress);
+	public static IntPtr MakeCurrent(IntPtr ipHWnd){
+		IntPtr res=default(IntPtr);
 		sHDC=Module1.GetDC(ipHWnd.ToInt32());
 		if(Module1.wglMakeCurrent(sHDC,sHGLRC)==0){
-		res=KernelAddress.Zero;
+		res=IntPtr.Zero;
 		}
 		else{
-		res=new KernelAddress(sHDC);
+		res=new IntPtr(sHDC);
 		}
 
 		return res;
@@ -258,16 +257,16 @@ public unsafe partial class GL{
 	/// <summary>
 	/// Uses the paint Graphics' DC as the current one. sHDC keeps pointing at it after the call.
 	/// </summary>
-	public static KernelAddress MakeCurrent(PaintEventArgs e){
-		KernelAddress res=default(KernelAddress);
-		KernelAddress hdc=default(KernelAddress);
+	public static IntPtr MakeCurrent(PaintEventArgs e){
+		IntPtr res=default(IntPtr);
+		IntPtr hdc=default(IntPtr);
 		hdc=e.Graphics.GetHdc();
 		sHDC=(HDC__*)hdc.ToInt32();
 		if(Module1.wglMakeCurrent(sHDC,sHGLRC)==0){
-		res=KernelAddress.Zero;
+		res=IntPtr.Zero;
 		}
 		else{
-		res=new KernelAddress(sHDC);
+		res=new IntPtr(sHDC);
 		}
 
 		return res;
@@ -294,7 +293,7 @@ public unsafe partial class GL{
 	public static void NormalPointer<T>(uint type,int stride,T[] pointer){
 		Module1.glNormalPointer(type,stride,Ptr(pointer));
 	}
-	public static void NormalPointer(uint type,int stride,KernelAddress pointer){
+	public static void NormalPointer(uint type,int stride,IntPtr pointer){
 		Module1.glNormalPointer(type,stride,pointer.ToPointer());
 	}
 
@@ -344,7 +343,7 @@ public unsafe partial class GL{
 	public static void TexCoordPointer<T>(int size,uint type,int stride,T[] pointer){
 		Module1.glTexCoordPointer(size,type,stride,Ptr(pointer));
 	}
-	public static void TexCoordPointer(int size,uint type,int stride,KernelAddress pointer){
+	public static void TexCoordPointer(int size,uint type,int stride,IntPtr pointer){
 		Module1.glTexCoordPointer(size,type,stride,pointer.ToPointer());
 	}
 
@@ -386,7 +385,7 @@ public unsafe partial class GL{
 	public static void VertexPointer(int size,uint type,int stride,int offset){
 		Module1.glVertexPointer(size,type,stride,(void*)offset);
 	}
-	public static void VertexPointer(int size,uint type,int stride,KernelAddress pointer){
+	public static void VertexPointer(int size,uint type,int stride,IntPtr pointer){
 		Module1.glVertexPointer(size,type,stride,pointer.ToPointer());
 	}
 
@@ -483,7 +482,7 @@ public class TUGL{
 		uint buff=default(uint);
 		buff=GL.CreateBuffer();
 		GL.BindBuffer(target,buff);
-		GL.BufferData(target,size, KernelAddress.Zero,usage);
+		GL.BufferData(target,size, IntPtr.Zero,usage);
 		res=buff;
 		return res;
 	}
@@ -890,7 +889,7 @@ public class TUGL{
 	public static unsafe void TexImage2D(System.Drawing.Bitmap bm){
 		System.Drawing.Imaging.BitmapData bmd=default(System.Drawing.Imaging.BitmapData);
 		bmd=LockBits(bm);
-		KernelAddress pp=bmd.Scan0;
+		IntPtr pp=bmd.Scan0;
 		// BGRA_EXT matches the in-memory byte order of 32-bit GDI+ bitmaps, which is B, G, R, A.
 		// The upload assumes 4 bytes per pixel and rows with no padding. GDI+ rows run top to
 		// bottom, so row 0 goes to texture t=0.
@@ -912,7 +911,7 @@ public class TUGL{
 	public static unsafe void TexSubImage2D(int x,int y,System.Drawing.Bitmap bm){
 		System.Drawing.Imaging.BitmapData bmd=default(System.Drawing.Imaging.BitmapData);
 		bmd=LockBits(bm);
-		KernelAddress pp=bmd.Scan0;
+		IntPtr pp=bmd.Scan0;
 		// Same layout rules as TexImage2D. The whole bitmap must fit inside the bound texture at
 		// x,y.
 		Module1.glTexSubImage2D(GL.TEXTURE_2D,0,x,y,bm.Width,bm.Height,GL.BGRA_EXT,GL.UNSIGNED_BYTE,pp.ToPointer());
