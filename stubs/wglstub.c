@@ -1,4 +1,4 @@
-/* Stand-in for the Windows window-system calls that TUGL's Module1 imports beside OpenGL
+/* Stand-in for the Windows window-system calls that TUGL's NativeMethods imports beside OpenGL
  * proper: user32's GetDC, gdi32's ChoosePixelFormat, SetPixelFormat and SwapBuffers, and
  * opengl32's wglCreateContext, wglMakeCurrent and wglGetProcAddress. They do their work with
  * Xlib and GLX on the X window whose id Mono's WinForms gives as Control.Handle.

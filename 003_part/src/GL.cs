@@ -52,20 +52,20 @@ public unsafe partial class GL{
 	public static IntPtr[] Init(IntPtr ipHWnd){
 		IntPtr[] res=default(IntPtr[]);
 		PIXELFORMATDESCRIPTOR pfd=default(PIXELFORMATDESCRIPTOR);
-		HDC__* hdc=Module1.GetDC(ipHWnd.ToInt32());
+		HDC__* hdc=NativeMethods.GetDC(ipHWnd.ToInt32());
 		pfd.nSize=(ushort)sizeof(PIXELFORMATDESCRIPTOR);
 		pfd.nVersion=1;
 		// PFD_DRAW_TO_WINDOW|PFD_SUPPORT_OPENGL|PFD_DOUBLEBUFFER
 		pfd.dwFlags=0x04|0x20|0x01;
 		pfd.cColorBits=32;
 		pfd.cDepthBits=24;
-		Module1.SetPixelFormat(hdc,Module1.ChoosePixelFormat(hdc,&pfd),&pfd);
-		sHGLRC=Module1.wglCreateContext(hdc);
+		NativeMethods.SetPixelFormat(hdc,NativeMethods.ChoosePixelFormat(hdc,&pfd),&pfd);
+		sHGLRC=NativeMethods.wglCreateContext(hdc);
 		MakeCurrent(ipHWnd);
 		// wglGetProcAddress answers only while a context is current.
 		foreach(FieldInfo f in typeof(GL).GetFields(BindingFlags.NonPublic|BindingFlags.Static))
 		if(f.FieldType.IsSubclassOf(typeof(Delegate)))
-		f.SetValue(null,Marshal.GetDelegateForFunctionPointer(Module1.wglGetProcAddress(f.Name),f.FieldType));
+		f.SetValue(null,Marshal.GetDelegateForFunctionPointer(NativeMethods.wglGetProcAddress(f.Name),f.FieldType));
 		res=new IntPtr[]{new IntPtr(sHDC),new IntPtr(sHGLRC)};
 		return res;
 	}
@@ -206,7 +206,7 @@ public unsafe partial class GL{
 
 	public static uint CreateTexture(){
 		uint res=default(uint);
-		Module1.glGenTextures(1,&res);
+		NativeMethods.glGenTextures(1,&res);
 		return res;
 	}
 

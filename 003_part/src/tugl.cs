@@ -74,90 +74,90 @@ public unsafe partial class GL{
 	public static uint ALPHA=0x1906/*6406*/;
 
 	public static void AlphaFunc(uint func,float re){
-		Module1.glAlphaFunc(func,re);
+		NativeMethods.glAlphaFunc(func,re);
 	}
 
 	public static void BindTexture(uint target,uint texture){
-		Module1.glBindTexture(target,texture);
+		NativeMethods.glBindTexture(target,texture);
 	}
 	/// <summary>
 	/// Always binds to TEXTURE_2D.
 	/// </summary>
 	public static void BindTexture(uint texture){
-		Module1.glBindTexture(TEXTURE_2D,texture);
+		NativeMethods.glBindTexture(TEXTURE_2D,texture);
 	}
 
 	public static void BlendFunc(uint sfactor,uint dfactor){
-		Module1.glBlendFunc(sfactor,dfactor);
+		NativeMethods.glBlendFunc(sfactor,dfactor);
 	}
 
 	public static void Clear(uint mask){
-		Module1.glClear(mask);
+		NativeMethods.glClear(mask);
 	}
 
 	public static void ClearDepth(double depth){
-		Module1.glClearDepth(depth);
+		NativeMethods.glClearDepth(depth);
 	}
 
 	public static void ClearColor(float red,float green,float blue,float alpha){
-		Module1.glClearColor(red,green,blue,alpha);
+		NativeMethods.glClearColor(red,green,blue,alpha);
 	}
 
 	public static void Color3ub(byte red,byte green,byte blue){
-		Module1.glColor3ub(red,green,blue);
+		NativeMethods.glColor3ub(red,green,blue);
 	}
 
 	public static void Color4ub(byte red,byte green,byte blue,byte alpha){
-		Module1.glColor4ub(red,green,blue,alpha);
+		NativeMethods.glColor4ub(red,green,blue,alpha);
 	}
 
 	public static void ColorPointer<T>(int size,uint type,int stride,T[] pointer){
-		Module1.glColorPointer(size,type,stride,Ptr(pointer));
+		NativeMethods.glColorPointer(size,type,stride,Ptr(pointer));
 	}
 	public static void ColorPointer(int size,uint type,int stride,IntPtr pointer){
-		Module1.glColorPointer(size,type,stride,pointer.ToPointer());
+		NativeMethods.glColorPointer(size,type,stride,pointer.ToPointer());
 	}
 
 	public static void DepthFunc(uint func){
-		Module1.glDepthFunc(func);
+		NativeMethods.glDepthFunc(func);
 	}
 
 	public static void DisableClientState(uint ary){
-		Module1.glDisableClientState(ary);
+		NativeMethods.glDisableClientState(ary);
 	}
 
 	public static void DrawArrays(uint mode,int first,int count){
-		Module1.glDrawArrays(mode,first,count);
+		NativeMethods.glDrawArrays(mode,first,count);
 	}
 
 	public static void DrawElements<T>(uint mode,int count,uint type,T[] indices){
-		Module1.glDrawElements(mode,count,type,Ptr(indices));
+		NativeMethods.glDrawElements(mode,count,type,Ptr(indices));
 	}
 	/// <summary>
 	/// offset is a byte offset into the bound ELEMENT_ARRAY_BUFFER, passed in the pointer argument
 	/// as OpenGL expects. It is not an address.
 	/// </summary>
 	public static void DrawElements(uint mode,int count,uint type,int offset){
-		Module1.glDrawElements(mode,count,type,(void*)offset);
+		NativeMethods.glDrawElements(mode,count,type,(void*)offset);
 	}
 	public static void DrawElements(uint mode,int count,uint type,IntPtr indices){
-		Module1.glDrawElements(mode,count,type,indices.ToPointer());
+		NativeMethods.glDrawElements(mode,count,type,indices.ToPointer());
 	}
 
 	public static void Enable(uint cap){
-		Module1.glEnable(cap);
+		NativeMethods.glEnable(cap);
 	}
 
 	public static void EnableClientState(uint ary){
-		Module1.glEnableClientState(ary);
+		NativeMethods.glEnableClientState(ary);
 	}
 
 	public static void Finish(){
-		Module1.glFinish();
+		NativeMethods.glFinish();
 	}
 
 	public static void Flush(){
-		Module1.glFlush();
+		NativeMethods.glFlush();
 	}
 
 	public static int GetAttribLocation(uint program,string name){
@@ -211,30 +211,30 @@ public unsafe partial class GL{
 		return res;
 	}
 	public static void InterleavedArrays<T>(uint format,int stride,T[] pointer){
-		Module1.glInterleavedArrays(format,stride,Ptr(pointer));
+		NativeMethods.glInterleavedArrays(format,stride,Ptr(pointer));
 	}
 	public static void InterleavedArrays(uint format,int stride,void* pointer){
-		Module1.glInterleavedArrays(format,stride,pointer);
+		NativeMethods.glInterleavedArrays(format,stride,pointer);
 	}
 
 	public static byte IsEnabled(uint cap){
-		byte res=Module1.glIsEnabled(cap);
+		byte res=NativeMethods.glIsEnabled(cap);
 		return res;
 	}
 	public static void Lightf(uint light,uint pname,float param){
-		Module1.glLightf(light,pname,param);
+		NativeMethods.glLightf(light,pname,param);
 	}
 
 	public static void LineWidth(float width){
-		Module1.glLineWidth(width);
+		NativeMethods.glLineWidth(width);
 	}
 
 	public static void LoadIdentity(){
-		Module1.glLoadIdentity();
+		NativeMethods.glLoadIdentity();
 	}
 
 	public static void LookAt(float eyex,float eyey,float eyez,float centerx,float centery,float centerz,float upx,float upy,float upz){
-		Module1.gluLookAt(eyex,eyey,eyez,centerx,centery,centerz,upx,upy,upz);
+		NativeMethods.gluLookAt(eyex,eyey,eyez,centerx,centery,centerz,upx,upy,upz);
 	}
 
 	/// <summary>
@@ -243,8 +243,8 @@ public unsafe partial class GL{
 	/// </summary>
 	public static IntPtr MakeCurrent(IntPtr ipHWnd){
 		IntPtr res=default(IntPtr);
-		sHDC=Module1.GetDC(ipHWnd.ToInt32());
-		if(Module1.wglMakeCurrent(sHDC,sHGLRC)==0){
+		sHDC=NativeMethods.GetDC(ipHWnd.ToInt32());
+		if(NativeMethods.wglMakeCurrent(sHDC,sHGLRC)==0){
 		res=IntPtr.Zero;
 		}
 		else{
@@ -262,7 +262,7 @@ public unsafe partial class GL{
 		IntPtr hdc=default(IntPtr);
 		hdc=e.Graphics.GetHdc();
 		sHDC=(HDC__*)hdc.ToInt32();
-		if(Module1.wglMakeCurrent(sHDC,sHGLRC)==0){
+		if(NativeMethods.wglMakeCurrent(sHDC,sHGLRC)==0){
 		res=IntPtr.Zero;
 		}
 		else{
@@ -275,7 +275,7 @@ public unsafe partial class GL{
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool MakeCurrent(){
 		bool res=default(bool);
-		if(Module1.wglMakeCurrent(sHDC,null)!=0){
+		if(NativeMethods.wglMakeCurrent(sHDC,null)!=0){
 		res=true;
 		}
 		else{
@@ -287,40 +287,40 @@ public unsafe partial class GL{
 
 
 	public static void MatrixMode(uint mode){
-		Module1.glMatrixMode(mode);
+		NativeMethods.glMatrixMode(mode);
 	}
 
 	public static void NormalPointer<T>(uint type,int stride,T[] pointer){
-		Module1.glNormalPointer(type,stride,Ptr(pointer));
+		NativeMethods.glNormalPointer(type,stride,Ptr(pointer));
 	}
 	public static void NormalPointer(uint type,int stride,IntPtr pointer){
-		Module1.glNormalPointer(type,stride,pointer.ToPointer());
+		NativeMethods.glNormalPointer(type,stride,pointer.ToPointer());
 	}
 
 	public static void Ortho(double left,double right,double bottom,double top,double zNear,double zFar){
-		Module1.glOrtho(left,right,bottom,top,zNear,zFar);
+		NativeMethods.glOrtho(left,right,bottom,top,zNear,zFar);
 	}
 
 	public static void PopMatrix(){
-		Module1.glPopMatrix();
+		NativeMethods.glPopMatrix();
 	}
 
 	public static void PushMatrix(){
-		Module1.glPushMatrix();
+		NativeMethods.glPushMatrix();
 	}
 
 	public static void Recti(int x1,int y1,int x2,int y2){
-		Module1.glRecti(x1,y1,x2,y2);
+		NativeMethods.glRecti(x1,y1,x2,y2);
 	}
 
 
 	public static void Rotatef(float angle,float x,float y,float z){
-		Module1.glRotatef(angle,x,y,z);
+		NativeMethods.glRotatef(angle,x,y,z);
 	}
 
 
 	public static void Scalef(float x,float y,float z){
-		Module1.glScalef(x,y,z);
+		NativeMethods.glScalef(x,y,z);
 	}
 
 	public static void ShaderSource(uint shader,string source){
@@ -330,7 +330,7 @@ public unsafe partial class GL{
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool SwapBuffers(){
 		bool res=default(bool);
-		if(Module1.SwapBuffers(sHDC)!=0){
+		if(NativeMethods.SwapBuffers(sHDC)!=0){
 		res=true;
 		}
 		else{
@@ -341,56 +341,56 @@ public unsafe partial class GL{
 	}
 
 	public static void TexCoordPointer<T>(int size,uint type,int stride,T[] pointer){
-		Module1.glTexCoordPointer(size,type,stride,Ptr(pointer));
+		NativeMethods.glTexCoordPointer(size,type,stride,Ptr(pointer));
 	}
 	public static void TexCoordPointer(int size,uint type,int stride,IntPtr pointer){
-		Module1.glTexCoordPointer(size,type,stride,pointer.ToPointer());
+		NativeMethods.glTexCoordPointer(size,type,stride,pointer.ToPointer());
 	}
 
 	public static unsafe void TexImage2D<T>(uint target,int level,uint internalformat,int width,int height,int border,uint format,uint type,T[] pixels){
-		Module1.glTexImage2D(target,level,(int)(internalformat),width,height,border,format,type,Ptr(pixels));
+		NativeMethods.glTexImage2D(target,level,(int)(internalformat),width,height,border,format,type,Ptr(pixels));
 	}
 	public static void TexImage2D(uint target,int level,uint internalformat,int width,int height,int border,uint format,uint type){
-		Module1.glTexImage2D(target,level,(int)(internalformat),width,height,border,format,type,null);
+		NativeMethods.glTexImage2D(target,level,(int)(internalformat),width,height,border,format,type,null);
 	}
 
 	public static void TexParameteri(uint target,uint pname,int param){
-		Module1.glTexParameteri(target,pname,param);
+		NativeMethods.glTexParameteri(target,pname,param);
 	}
 
 	public static void TexSubImage2D<T>(int x,int y,int width,int height,uint format,uint type,T[] pixels){
 		// Always targets mip level 0 of the bound 2D texture.
-		Module1.glTexSubImage2D(TEXTURE_2D,0/*level=0*/,x,y,width,height,format,type,Ptr(pixels));
+		NativeMethods.glTexSubImage2D(TEXTURE_2D,0/*level=0*/,x,y,width,height,format,type,Ptr(pixels));
 	}
 
 	public static void Translatef(float x,float y,float z){
-		Module1.glTranslatef(x,y,z);
+		NativeMethods.glTranslatef(x,y,z);
 	}
 
 	public static void VertexPointer<T>(int size,uint type,int stride,T[] pointer,int off){
-		Module1.glVertexPointer(size,type,stride,Ptr(pointer,off));
+		NativeMethods.glVertexPointer(size,type,stride,Ptr(pointer,off));
 	}
 
 	public static void VertexPointer<T>(int size,uint type,int stride,T[] pointer){
-		Module1.glVertexPointer(size,type,stride,Ptr(pointer));
+		NativeMethods.glVertexPointer(size,type,stride,Ptr(pointer));
 	}
 
 	public static void VertexPointer<T>(int size,int stride,T[] pointer){
 		// The element type is taken from the array itself, so float[] becomes FLOAT, for example.
-		Module1.glVertexPointer(size,GetType(pointer),stride,Ptr(pointer));
+		NativeMethods.glVertexPointer(size,GetType(pointer),stride,Ptr(pointer));
 	}
 	/// <summary>
 	/// offset is a byte offset into the bound ARRAY_BUFFER.
 	/// </summary>
 	public static void VertexPointer(int size,uint type,int stride,int offset){
-		Module1.glVertexPointer(size,type,stride,(void*)offset);
+		NativeMethods.glVertexPointer(size,type,stride,(void*)offset);
 	}
 	public static void VertexPointer(int size,uint type,int stride,IntPtr pointer){
-		Module1.glVertexPointer(size,type,stride,pointer.ToPointer());
+		NativeMethods.glVertexPointer(size,type,stride,pointer.ToPointer());
 	}
 
 	public static void Viewport(int x,int y,int width,int height){
-		Module1.glViewport(x,y,width,height);
+		NativeMethods.glViewport(x,y,width,height);
 	}
 	private static HDC__* sHDC;
 	private static HGLRC__* sHGLRC;
@@ -893,7 +893,7 @@ public class TUGL{
 		// BGRA_EXT matches the in-memory byte order of 32-bit GDI+ bitmaps, which is B, G, R, A.
 		// The upload assumes 4 bytes per pixel and rows with no padding. GDI+ rows run top to
 		// bottom, so row 0 goes to texture t=0.
-		Module1.glTexImage2D(GL.TEXTURE_2D,0,(int)GL.RGBA,bm.Width,bm.Height,0,GL.BGRA_EXT,GL.UNSIGNED_BYTE,pp.ToPointer());
+		NativeMethods.glTexImage2D(GL.TEXTURE_2D,0,(int)GL.RGBA,bm.Width,bm.Height,0,GL.BGRA_EXT,GL.UNSIGNED_BYTE,pp.ToPointer());
 		// Scan0 is valid only while the bits are locked, so the unlock must come after the upload
 		// has copied them.
 		bm.UnlockBits(bmd);
@@ -914,7 +914,7 @@ public class TUGL{
 		IntPtr pp=bmd.Scan0;
 		// Same layout rules as TexImage2D. The whole bitmap must fit inside the bound texture at
 		// x,y.
-		Module1.glTexSubImage2D(GL.TEXTURE_2D,0,x,y,bm.Width,bm.Height,GL.BGRA_EXT,GL.UNSIGNED_BYTE,pp.ToPointer());
+		NativeMethods.glTexSubImage2D(GL.TEXTURE_2D,0,x,y,bm.Width,bm.Height,GL.BGRA_EXT,GL.UNSIGNED_BYTE,pp.ToPointer());
 		bm.UnlockBits(bmd);
 	}
 

@@ -26,7 +26,7 @@ public struct PIXELFORMATDESCRIPTOR{
 /// The native imports. opengl32.dll exports only OpenGL 1.1; later entry points are fetched by
 /// GL.Init with wglGetProcAddress.
 /// </summary>
-public unsafe class Module1{
+public unsafe class NativeMethods{
 	[DllImport("opengl32.dll")] public static extern void glAlphaFunc(uint func,float re);
 	[DllImport("opengl32.dll")] public static extern void glBindTexture(uint target,uint texture);
 	[DllImport("opengl32.dll")] public static extern void glBlendFunc(uint sfactor,uint dfactor);
