@@ -1,6 +1,5 @@
 using System;
 using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Text;
@@ -272,7 +271,6 @@ public unsafe partial class GL{
 		return res;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool MakeCurrent(){
 		bool res=default(bool);
 		if(NativeMethods.wglMakeCurrent(sHDC,null)!=0){
@@ -327,7 +325,6 @@ public unsafe partial class GL{
 		ShaderSource(shader,Encoding.ASCII.GetBytes(source));
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool SwapBuffers(){
 		bool res=default(bool);
 		if(NativeMethods.SwapBuffers(sHDC)!=0){
@@ -449,9 +446,9 @@ public class TUGL{
 		i0=ind[idx+0]*3;
 		i1=ind[idx+1]*3;
 		i2=ind[idx+2]*3;
-		v0=((System.Numerics.Vector3)(new System.Numerics.Vector3(pos[i0],pos[i0+1],pos[i0+2])));
-		v1=((System.Numerics.Vector3)(new System.Numerics.Vector3(pos[i1],pos[i1+1],pos[i1+2])));
-		v2=((System.Numerics.Vector3)(new System.Numerics.Vector3(pos[i2],pos[i2+1],pos[i2+2])));
+		v0=new System.Numerics.Vector3(pos[i0],pos[i0+1],pos[i0+2]);
+		v1=new System.Numerics.Vector3(pos[i1],pos[i1+1],pos[i1+2]);
+		v2=new System.Numerics.Vector3(pos[i2],pos[i2+1],pos[i2+2]);
 		// The normal is (v2-v1) x (v0-v1). With counter-clockwise winding, seen from the front, it
 		// points toward the viewer. Swapping the operands flips every normal.
 		System.Numerics.Vector3 d10=v0-v1;
@@ -508,11 +505,11 @@ public class TUGL{
 		string err=default(string);
 		uint prg=GL.CreateProgram();
 		err=AttachShaderSource(prg,GL.VERTEX_SHADER,vert);
-		if(err!=(string)null){
+		if(err!=null){
 			Console.WriteLine("vertえらー["+err+"]");
 		}
 		err=AttachShaderSource(prg,GL.FRAGMENT_SHADER,frag);
-		if(err!=(string)null){
+		if(err!=null){
 			Console.WriteLine("fragえらー["+err+"]");
 		}
 		GL.LinkProgram(prg);
@@ -584,10 +581,9 @@ public class TUGL{
 		if(dst==null)
 		dst=new float[16];
 		float[] res=default(float[]);
-		System.Numerics.Matrix4x4 m=CreateMatrix4x4(dst);
+		System.Numerics.Matrix4x4 m;
 		// The return value of Invert is not checked. For a singular src, System.Numerics fills the
-		// output with NaN, and that NaN is copied into dst. The matrix built from dst beforehand
-		// is always overwritten.
+		// output with NaN, and that NaN is copied into dst.
 		System.Numerics.Matrix4x4.Invert(CreateMatrix4x4(src),out m);
 		dst[0]=m.M11;
 		dst[1]=m.M12;
@@ -924,12 +920,10 @@ public class TUGL{
 		float[] res=default(float[]);
 		System.Numerics.Matrix4x4 m=CreateMatrix4x4(src);
 		System.Numerics.Vector3 trans=new System.Numerics.Vector3(x,y,z);
-		System.Numerics.Vector3 t=default(System.Numerics.Vector3);
 		// Translation is dst[12..14]. The offset is added straight onto it, so it is not turned by
 		// any rotation or scale already in src. Unlike Scale and the Rotate methods, this moves in
 		// the outer frame.
-		t=m.Translation+trans;
-		m.Translation=t;
+		m.Translation=m.Translation+trans;
 		src[0]=m.M11;
 		src[1]=m.M12;
 		src[2]=m.M13;
