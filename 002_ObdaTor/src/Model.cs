@@ -40,21 +40,21 @@ namespace ObdaTor {
 			bin.Add((byte)' ');
 			
 			var version = 0;
-			bin.Add((byte)((int)'0' + version));
+			bin.Add((byte)('0' + version));
 			bin.Add((byte)ini.getInt8("BASIC", "SCALE"));
 
 			// Only the position row count goes into the header, stored low byte first, so it is
 			// limited to 65535 rows.
 			var p = UT.ToFloatJag (UT.Split (File.ReadAllLines (dir + ini.getString ("POSITION", "FILE_0")), 9));
 
-			bin.Add((byte)1); // NPOSITION
+			bin.Add(1); // NPOSITION
 			bin.Add((byte)(p.Length & 0xFF)); // length1
 			bin.Add((byte)(p.Length >> 8)); // length2
 
-			bin.Add((byte)1); // NTEXCOORD
-			bin.Add((byte)1); // NCOLOR
-			bin.Add((byte)1); // NNORMAL
-			bin.Add((byte)1); // NINDICES
+			bin.Add(1); // NTEXCOORD
+			bin.Add(1); // NCOLOR
+			bin.Add(1); // NNORMAL
+			bin.Add(1); // NINDICES
 
 			var data = bin.ToArray();
 

@@ -19,8 +19,7 @@ namespace ObdaTor
             /// </summary>
             public static Color FromArgb(int a, int r, int g, int b)
             {
-                Color c = new Color((byte)r, (byte)g, (byte)b, (byte)a);
-                return c;
+                return new Color((byte)r, (byte)g, (byte)b, (byte)a);
             }
 
             public static Color FromArgb(int argb)
@@ -34,8 +33,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFF000000));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFF000000));
                 }
             }
 
@@ -43,8 +41,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFF0000FF));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFF0000FF));
                 }
             }
 
@@ -52,8 +49,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFF00FFFF));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFF00FFFF));
                 }
             }
 
@@ -61,8 +57,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFF00FF00));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFF00FF00));
                 }
             }
 
@@ -70,8 +65,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFFFF00FF));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFFFF00FF));
                 }
             }
 
@@ -79,8 +73,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFFFF0000));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFFFF0000));
                 }
             }
 
@@ -88,8 +81,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFFFFFFFF));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFFFFFFFF));
                 }
             }
 
@@ -97,8 +89,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color c = Color.FromArgb(unchecked((int)0xFFFFFF00));
-                    return c;
+                    return Color.FromArgb(unchecked((int)0xFFFFFF00));
                 }
             }
 
@@ -142,7 +133,7 @@ namespace ObdaTor
             public void glClearColor()
             {
                 // Converts each channel from 0..255 to 0..1. For example, 0x80 gives about 0.502.
-                GL.ClearColor((float)((mABGR & 0xFF)) / 255f, (float)((mABGR >> 8) & 0xFF) / 255f, (float)((mABGR >> 16) & 0xFF) / 255f, (float)(mABGR >> 24) / 255f);
+                GL.ClearColor((mABGR & 0xFF) / 255f, ((mABGR >> 8) & 0xFF) / 255f, ((mABGR >> 16) & 0xFF) / 255f, (mABGR >> 24) / 255f);
             }
 
             public byte[] toByteArray()
@@ -249,8 +240,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color cl = mBackColor;
-                    return cl;
+                    return mBackColor;
                 }
 
                 set
@@ -268,8 +258,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    System.Drawing.Image value = null;
-                    return value;
+                    return null;
                 }
 
                 set
@@ -277,7 +266,7 @@ namespace ObdaTor
                     mPBack = new PrimitiveEx();
                     // The rectangle uses the bounds at the time of assignment and is kept in step
                     // later by rectZ.
-                    mPBack.createRectZ((float)Left, (float)Top, 0, (float)Width, (float)Height, 0x09);
+                    mPBack.createRectZ(Left, Top, 0, Width, Height, 0x09);
                     mTBack = new Texture((ushort)value.Width, (ushort)value.Height, GL.BGRA_EXT, GL.UNSIGNED_BYTE);
                     using (var bm = new System.Drawing.Bitmap(value))
                     {
@@ -290,8 +279,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    System.Enum value = null;
-                    return value;
+                    return null;
                 }
 
                 set
@@ -303,8 +291,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color value = mForeColor;
-                    return value;
+                    return mForeColor;
                 }
 
                 set
@@ -317,9 +304,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    System.Drawing.Font value = mFont;
-
-                    return value;
+                    return mFont;
                 }
 
                 set
@@ -332,8 +317,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    int value = mHeight;
-                    return value;
+                    return mHeight;
                 }
 
                 set
@@ -347,8 +331,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    int value = mLeft;
-                    return value;
+                    return mLeft;
                 }
 
                 set
@@ -362,8 +345,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    int value = mTop;
-                    return value;
+                    return mTop;
                 }
 
                 set
@@ -377,8 +359,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    bool value = mVisible;
-                    return value;
+                    return mVisible;
                 }
 
                 set
@@ -391,8 +372,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    int value = mWidth;
-                    return value;
+                    return mWidth;
                 }
 
                 set
@@ -513,8 +493,7 @@ namespace ObdaTor
             {
                 get
                 {
-                    Color cl = mBackColor;
-                    return cl;
+                    return mBackColor;
                 }
 
                 set
@@ -525,9 +504,7 @@ namespace ObdaTor
 
             public static IntPtr[] Init(IntPtr ipHWnd)
             {
-                IntPtr[] ret = GL.Init(ipHWnd);
-                return ret;
-
+                return GL.Init(ipHWnd);
             }
 
             public static void Repaint()
@@ -538,21 +515,15 @@ namespace ObdaTor
             protected override void OnPaint(PaintEventArgs e)
             {
                 float[] clr = null;
-                {
-                    Color cl = BackColor;
-                    cl.glClearColor();
-                }
+                BackColor.glClearColor();
                 GL.Clear(GL.COLOR_BUFFER_BIT | GL.DEPTH_BUFFER_BIT);
                 // Alpha blending lets partly transparent texels show what was drawn before them.
                 GL.Enable(GL.BLEND);
                 GL.BlendFunc(GL.SRC_ALPHA, GL.ONE_MINUS_SRC_ALPHA);
                 mProg.use();
-                {
-                    // Top and bottom are swapped, so y grows downward and the coordinates match
-                    // the controls' pixel Left and Top.
-                    float[] m = TUGL.Ortho(0, ClientSize.Width, ClientSize.Height, 0, -1, 1);
-                    GL.UniformMatrix4fv(mProg.mUniLoc["mvpMatrix"], 1, 0, m);
-                }
+                // Top and bottom are swapped, so y grows downward and the coordinates match the
+                // controls' pixel Left and Top.
+                GL.UniformMatrix4fv(mProg.mUniLoc["mvpMatrix"], 1, 0, TUGL.Ortho(0, ClientSize.Width, ClientSize.Height, 0, -1, 1));
                 // A white gColor leaves the texture colours unchanged in the T2F_V3F shader.
                 clr = new float[4];
                 clr[0] = 1;

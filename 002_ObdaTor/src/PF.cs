@@ -48,8 +48,8 @@ namespace ObdaTor {
 			Graphics graphics = null;
 
 			var size = Measure (s, font);
-			var width = (int)Math.Ceiling ((double)size.Width);
-			var height = (int)Math.Ceiling ((double)size.Height);
+			var width = size.Width;
+			var height = size.Height;
 
 			// Empty text measures to zero width or height, and a Bitmap cannot be zero-sized, so
 			// callers get null instead.

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace ObdaTor {
 	/// <summary>
@@ -73,7 +72,7 @@ namespace ObdaTor {
 			createRectZ (x, y, z, width, height, 1 << (int)BufType.POSITION);
 		}
 
-		public void createRectZ (float x, float y, float z, float width, float height, byte pnct, [MarshalAs(UnmanagedType.U1)] bool rev) {
+		public void createRectZ (float x, float y, float z, float width, float height, byte pnct, bool rev) {
 
 			byte[] color = null;
 			ushort[] ind = null;

@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 namespace ObdaTor {
 	public class Texture {
 
@@ -56,7 +54,6 @@ namespace ObdaTor {
 
 		/// <summary>テクスチャサイズが小さい時拡張する</summary>
 		/// <returns>拡張した場合は<c>true</c> <c>false</c>はサイズ変更なし</returns>
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool maxSize (int width, int height) {
 
 			// Each dimension only grows, and values above 65535 are truncated by the ushort cast.
