@@ -10,7 +10,7 @@ namespace ObdaTor {
 		public IniFile mIni;
 		public Texture mTex;
 		public PrimitiveEx mPri;
-		public bool[] mRenew = new bool[5];
+		public bool[] mRenew = new bool[(int)Primitive.BufType.MAX];
 
 		public static Model CreateFromIni(string filename) {
 
@@ -63,13 +63,13 @@ namespace ObdaTor {
 
 		public void createBuffer(int type) {
 
-			if (type == 0) { createBufferTexCoord(); }
-			if (type == 1) { createBufferColor(); }
-			if (type == 2) { createBufferNormal(); }
-			if (type == 3) { createBufferPosition(); }
-			if (type == 4) { createBufferIndices(); }
+			if (type == (int)Primitive.BufType.TEXCOORD) { createBufferTexCoord(); }
+			if (type == (int)Primitive.BufType.COLOR) { createBufferColor(); }
+			if (type == (int)Primitive.BufType.NORMAL) { createBufferNormal(); }
+			if (type == (int)Primitive.BufType.POSITION) { createBufferPosition(); }
+			if (type == (int)Primitive.BufType.INDICES) { createBufferIndices(); }
 			// The normals are computed from the positions and indices.
-			if (type == 3 || type == 4) { createBufferNormal(); }
+			if (type == (int)Primitive.BufType.POSITION || type == (int)Primitive.BufType.INDICES) { createBufferNormal(); }
 		}
 
 		public void createFromIni(IniFile ini) {
@@ -179,13 +179,13 @@ namespace ObdaTor {
 			System.Console.WriteLine (mDir + mIni.getString ("INDICES ", "FILE_0"));
 			System.Console.WriteLine (4);
 
-			if (e.FullPath == (mDir + mIni.getString ("TEXCOORD", "FILE_0"))) { mRenew [0] = true; }
-			if (e.FullPath == (mDir + mIni.getString ("COLOR", "FILE_0"))) { mRenew [1] = true; }
-			if (e.FullPath == (mDir + mIni.getString ("NORMAL", "FILE_0"))) { mRenew [2] = true; }
-			if (e.FullPath == (mDir + mIni.getString ("POSITION", "FILE_0"))) { mRenew [3] = true; }
-			if (e.FullPath == (mDir + mIni.getString ("INDICES", "FILE_0"))) { mRenew [4] = true; }
+			if (e.FullPath == (mDir + mIni.getString ("TEXCOORD", "FILE_0"))) { mRenew [(int)Primitive.BufType.TEXCOORD] = true; }
+			if (e.FullPath == (mDir + mIni.getString ("COLOR", "FILE_0"))) { mRenew [(int)Primitive.BufType.COLOR] = true; }
+			if (e.FullPath == (mDir + mIni.getString ("NORMAL", "FILE_0"))) { mRenew [(int)Primitive.BufType.NORMAL] = true; }
+			if (e.FullPath == (mDir + mIni.getString ("POSITION", "FILE_0"))) { mRenew [(int)Primitive.BufType.POSITION] = true; }
+			if (e.FullPath == (mDir + mIni.getString ("INDICES", "FILE_0"))) { mRenew [(int)Primitive.BufType.INDICES] = true; }
 
-			System.Console.WriteLine (mRenew [4]);
+			System.Console.WriteLine (mRenew [(int)Primitive.BufType.INDICES]);
 		}
 
 		public void draw (Attrib atr) {
@@ -194,7 +194,7 @@ namespace ObdaTor {
 
 			// Pending rebuilds run here, in slot order, before drawing. A file that an editor is
 			// still writing may be locked or cut short; the next frame reads it again.
-			for (i = 0; i < 5; ++i) {
+			for (i = 0; i < (int)Primitive.BufType.MAX; ++i) {
 
 				if (mRenew [i]) {
 

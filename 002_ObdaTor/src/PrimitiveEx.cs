@@ -7,7 +7,7 @@ namespace ObdaTor {
 	/// </summary>
 	public class PrimitiveEx : Primitive {
 
-		private Array[] mData = new Array[5];
+		private Array[] mData = new Array[(int)BufType.MAX];
 
 		public static float[] Rect2(float x, float y, float width, float height) {
 			return new float[] {
