@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
-using IntPtr = System.IntPtr;
 using ObdaTor;
 using static TUGL;
 
@@ -104,43 +103,43 @@ class Program : Form {
         }
         GL.ClearColor(0, 0, 0, 1);
         GL.Clear(GL.COLOR_BUFFER_BIT | GL.DEPTH_BUFFER_BIT);
-        ObdaTor.Program i = mProgM;
-        Attrib j = mAtrbM;
+        ObdaTor.Program prog = mProgM;
+        Attrib atrb = mAtrbM;
         
         if (mNormal) {
-            i = mProgN;
-            j = mAtrbN;
+            prog = mProgN;
+            atrb = mAtrbN;
         }
-        i.use();
-        // Aspect ratio widens the horizontal extent; a 480x480 client gives k = 1, so zoom 5 spans
-        // -5..5 on both axes.
-        float k = (float)ClientSize.Width / ClientSize.Height;
+        prog.use();
+        // Aspect ratio widens the horizontal extent; a 480x480 client gives aspect = 1, so zoom 5
+        // spans -5..5 on both axes.
+        float aspect = (float)ClientSize.Width / ClientSize.Height;
         // The depth range is twice the zoom each way so rotated geometry within the view radius
         // stays inside the clip volume.
-        float[] lm = Multiply(
-            Ortho(-mZoom * k, mZoom * k, -mZoom, mZoom, -mZoom * 2, mZoom * 2),
+        float[] mvp = Multiply(
+            Ortho(-mZoom * aspect, mZoom * aspect, -mZoom, mZoom, -mZoom * 2, mZoom * 2),
             LookAt(0, -1, 0, 0, 0, 0, 0, 0, 1)
         );
-        RotateX(mAngleV, lm);
-        RotateZ(mAngleH, lm);
-        GL.UniformMatrix4fv(i.mUniLoc["mvpMatrix"], 1, (byte)0, lm);
+        RotateX(mAngleV, mvp);
+        RotateZ(mAngleH, mvp);
+        GL.UniformMatrix4fv(prog.mUniLoc["mvpMatrix"], 1, 0, mvp);
         // Only the lit program takes a light direction, so the uniform is set only when that
         // program is in use.
         if (mNormal) {
-            float[] ld = {
+            float[] lightDir = {
                 (float)Math.Cos(mLiDirH) * (float)Math.Cos(mLiDirV),
                 (float)Math.Sin(mLiDirH) * (float)Math.Cos(mLiDirV),
                 (float)Math.Sin(mLiDirV),
             };
-            GL.Uniform3fv(i.mUniLoc["lightDir"], 1, ld);
+            GL.Uniform3fv(prog.mUniLoc["lightDir"], 1, lightDir);
         }
-        GL.Uniform4fv(i.mUniLoc["gColor"], 1, new float[] { 1f, 1f, 1f, 1f });
+        GL.Uniform4fv(prog.mUniLoc["gColor"], 1, new float[] { 1f, 1f, 1f, 1f });
 
         // The axis lines reuse the same matrix, so they turn and zoom together with the model.
-        mModel.draw(j);
+        mModel.draw(atrb);
 
         mProgL.use();
-        GL.UniformMatrix4fv(mProgL.mUniLoc["mvpMatrix"], 1, (byte)0, lm);
+        GL.UniformMatrix4fv(mProgL.mUniLoc["mvpMatrix"], 1, 0, mvp);
         GL.Uniform4fv(mProgL.mUniLoc["gColor"], 1, new float[] { 1f, 1f, 1f, 1f, });
         mPriL.draw(mAtrbL);
 

@@ -466,7 +466,7 @@ namespace ObdaTor
 
             public Form()
             {
-                bool isConstructing = false;
+                bool constructed = false;
                 try
                 {
                     sObj = this;
@@ -478,11 +478,11 @@ namespace ObdaTor
                     mAtrb = new Attrib(mProg.mID, 0x09);
                     // Reached only when every step succeeded. Otherwise finally disposes the
                     // half-built window and the exception keeps propagating.
-                    isConstructing = true;
+                    constructed = true;
                 }
                 finally
                 {
-                    if (!isConstructing)
+                    if (!constructed)
                     {
                         base.Dispose(true);
                     }

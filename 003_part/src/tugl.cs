@@ -405,8 +405,7 @@ public class TUGL{
 	/// </summary>
 	public static string AttachShaderSource(uint program,uint type,byte[] source){
 		uint sh=default(uint);
-		string b=default(string);
-		b=null;
+		string log=default(string);
 		sh=GL.CreateShader(type);
 		GL.ShaderSource(sh,source);
 		GL.CompileShader(sh);
@@ -416,13 +415,13 @@ public class TUGL{
 		}
 		else
 		{
-			b=GL.GetShaderInfoLog(sh);
+			log=GL.GetShaderInfoLog(sh);
 		}
 
 		// Deleting right after attaching is allowed. OpenGL keeps an attached shader until it is
 		// detached, so only the handle is released here.
 		GL.DeleteShader(sh);
-		return b;
+		return log;
 	}
 
 	public static System.Drawing.Imaging.BitmapData LockBits(System.Drawing.Bitmap bm){
