@@ -518,7 +518,6 @@ public class TUGL{
 	public static float[] CreateNormal(float[] pos,ushort[] ind){
 		int i=default(int);
 		float[] nor=default(float[]);
-		nor=null;
 		// nor has the same length as pos, and vertices that no index references keep a zero
 		// normal.
 		nor=new float[pos.Length];
