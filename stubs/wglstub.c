@@ -2,7 +2,7 @@
  * proper: user32's GetDC, gdi32's ChoosePixelFormat, SetPixelFormat and SwapBuffers, and
  * opengl32's wglCreateContext, wglMakeCurrent and wglGetProcAddress. They do their work with
  * Xlib and GLX on the X window whose id Mono's WinForms gives as Control.Handle.
- * 003_part/TUGL.csproj builds it off Windows; TUGL.dll.config sends the calls here. */
+ * TUGL/TUGL.csproj builds it off Windows; TUGL.dll.config sends the calls here. */
 #include <stdlib.h>
 #include <X11/Xlib.h>
 #include <X11/Xutil.h>
